@@ -27,7 +27,7 @@ namespace KactusServer
             RemoteAppServer.providers = providers;
 
             ServiceHost serviceHost = new ServiceHost(typeof(RemoteAppServer), new Uri("net.tcp://" + host + ":" + port + "/"));
-            serviceHost.AddServiceEndpoint(typeof(IRemoteAppServer), new NetTcpBinding(SecurityMode.None), "");
+            serviceHost.AddServiceEndpoint(typeof(IRemoteAppServer), new NetTcpBinding(SecurityMode.Transport), "");
             serviceHost.Open();
             return serviceHost;
         }
