@@ -8,7 +8,7 @@ namespace AppServerBridge
     [ComVisible(true)]
     public interface IAppServerGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -43,9 +43,9 @@ namespace AppServerBridge
 
         private string g_Txterror;
 
-        private string g_valueA;
+        private string g_host;
 
-        private string g_valueB;
+        private string g_port;
 
         public AppServerGateway()
         {
@@ -53,7 +53,7 @@ namespace AppServerBridge
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -61,12 +61,12 @@ namespace AppServerBridge
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppServer> serviceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppServer>(valueA, valueB);
+            KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppServer> serviceWrapper = new KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppServer>(host, port);
             com = serviceWrapper.Channel;
         }
 
