@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 namespace AppServerBridge
@@ -239,9 +238,7 @@ namespace AppServerBridge
         {
             try
             {
-                object obj = com.AS_GetParams(ProviderName, ref OwnerData);
-
-                return obj;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -489,11 +486,9 @@ namespace AppServerBridge
         {
             try
             {
-                object[] data_out = (object[])pDataIN;
+                object[] data_in = (object[])pDataIN;
 
-                int returnValue = com.GenerarRMT((object[])data_out);
-
-                return returnValue;
+                return com.GenerarRMT(data_in);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -517,9 +512,9 @@ namespace AppServerBridge
         {
             try
             {
-                object[] data_out = (object[])pDataIN;
+                object[] data_in = (object[])pDataIN;
 
-                com.AsignaEmpresa((object[])data_out);
+                com.AsignaEmpresa(data_in);
             }
             catch (System.ServiceModel.FaultException ex)
             {
